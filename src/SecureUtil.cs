@@ -57,7 +57,9 @@ namespace PELVETRO.Common
         public static string CreateDbPassword(string password)
         {
             byte[] hashedPass = HashString(password);
-            return Convert.ToBase64String(hashedPass);
+            byte[] saltBytes = new byte[saltLength];
+            RandomNumberGenerator.Create().GetBytes(saltBytes);
+            return Convert.ToBase64String(CreateSaltedPassword(saltBytes, hashedPass));
         }
         #endregion
 
@@ -129,7 +131,7 @@ namespace PELVETRO.Common
                 fileName = cnow.DayOfYear.ToString() + cnow.ToBinary().ToString()+file.PostedFile.ContentLength.ToString()+ format;
                 
                 //上传文件到指定的相对目录
-                file.PostedFile.SaveAs(file.Page.Server.MapPath(baseDIR + fileName));
+                file.PostedFile.SaveAs(file.Page.Server.MapPath((baseDIR + fileName).Replace(@"\", @"/")));
             }
 
             return fileName;
@@ -181,7 +183,7 @@ namespace PELVETRO.Common
                     fileName = cnow.DayOfYear.ToString() + cnow.ToBinary().ToString() + file.PostedFile.ContentLength.ToString() + fmt;
 
                     //上传文件到指定的相对目录
-                    file.PostedFile.SaveAs(file.Page.Server.MapPath(baseDIR + fileName));
+                    file.PostedFile.SaveAs(file.Page.Server.MapPath((baseDIR + fileName).Replace(@"\", @"/")));
                     fpath = baseDIR + fileName;
                     fpath=fpath.Replace(@"\",@"/");
                   

@@ -1,0 +1,13 @@
+using System;
+
+
+namespace PELVETRO.Model.Manager
+{
+	[Serializable]
+	public class UserDetail
+	{
+		public UserDetail()
+		{
+		}
+	} 
+}
