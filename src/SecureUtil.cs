@@ -183,9 +183,9 @@ namespace PELVETRO.Common
                     fileName = cnow.DayOfYear.ToString() + cnow.ToBinary().ToString() + file.PostedFile.ContentLength.ToString() + fmt;
 
                     //上传文件到指定的相对目录
-                    file.PostedFile.SaveAs(file.Page.Server.MapPath((baseDIR + fileName).Replace(@"\", @"/")));
                     fpath = baseDIR + fileName;
                     fpath=fpath.Replace(@"\",@"/");
+                    file.PostedFile.SaveAs(file.Page.Server.MapPath(fpath));
                   
                 }
                 else
