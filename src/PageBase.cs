@@ -162,7 +162,8 @@ namespace PELVETRO.Common
             {
                 if (Request.QueryString["id"] != null)
                 {
-                    m_nQueryID = Convert.ToInt32(Request.QueryString["id"]);
+                    if (!int.TryParse(Request.QueryString["id"], out m_nQueryID))
+                        m_nQueryID = INVALID_INT;
                 }
                 return m_nQueryID;
             }
@@ -174,7 +175,7 @@ namespace PELVETRO.Common
         }
         public void InialDeleteButton(Button p_DelButton, string p_strMessage)
         {
-            p_DelButton.Attributes.Add("onclick", "javascript:return window.confirm('" + p_strMessage + "');");
+            p_DelButton.Attributes.Add("onclick", "javascript:return window.confirm('" + HttpUtility.JavaScriptStringEncode(p_strMessage) + "');");
         }
 
         #endregion
@@ -282,7 +283,7 @@ namespace PELVETRO.Common
         private string GetCurrentPageAbsoluteURL()
         {
             string strCurPage = HttpUtility.UrlDecode(Request.Url.AbsoluteUri);
-            if (strCurPage.LastIndexOf("&history") >= 0)
+            if (strCurPage.EndsWith("&history"))
             {
                 strCurPage = strCurPage.Substring(0, strCurPage.Length - 8);
             }
@@ -417,7 +418,7 @@ namespace PELVETRO.Common
         /// <param name="msg"></param>
         public void ShowMessage(string msg)
         {
-            string script = "<script language='javascript'>alert('" + msg + "');</script>";
+            string script = "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(msg) + "');</script>";
             if (!ClientScript.IsStartupScriptRegistered("ShowMessageBox"))
             {
                 ClientScript.RegisterStartupScript(this.GetType(), "ShowMessageBox", script);
@@ -432,7 +433,7 @@ namespace PELVETRO.Common
         {
             msg = msg.Replace("\r\n", ";");
             msg = msg.Replace("\n", ";");
-            string script = "<script language='javascript'>alert('" + msg + "');location.href='" + strURLRedirect + "';</script>";
+            string script = "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(msg) + "');location.href='" + strURLRedirect + "';</script>";
             if (!ClientScript.IsStartupScriptRegistered("ShowMessageBox"))
             {
                 ClientScript.RegisterStartupScript(this.GetType(), "ShowMessageBox", script);

@@ -137,7 +137,8 @@ namespace PELVETRO.Common
             {
                 if (Request.QueryString["id"] != null)
                 {
-                    m_nQueryID = Convert.ToInt32(Request.QueryString["id"]);
+                    if (!int.TryParse(Request.QueryString["id"], out m_nQueryID))
+                        m_nQueryID = -1;
                 }
 
                 return m_nQueryID;
@@ -265,7 +266,7 @@ namespace PELVETRO.Common
         {
 
             string url = System.Web.HttpUtility.UrlDecode(Request.Url.AbsoluteUri);
-            if (url.LastIndexOf("&history") >= 0)
+            if (url.EndsWith("&history"))
             {
                 url = url.Substring(0, url.Length - 8);
             }

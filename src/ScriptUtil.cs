@@ -10,18 +10,18 @@ namespace PELVETRO.Common
        }
        public static string GetAlertScript(string message)
        {
-           message = message.Replace("\r\n", "");
+           message = System.Web.HttpUtility.JavaScriptStringEncode(message.Replace("\r\n", ""));
            return "<script>window.alert(\"" + message + "\");</script>";
        }
 
        public static string GetAlertRedirectScript(string message, string urlPage)
        {
-           message = message.Replace("\r\n", "");
+           message = System.Web.HttpUtility.JavaScriptStringEncode(message.Replace("\r\n", ""));
            return "<script>window.alert(\"" + message + "\");location.href = '" + urlPage + "';</script>";
        }
        public static string GetAlertRedirectParentScript(string message, string urlPage)
        {
-           message = message.Replace("\r\n", "");
+           message = System.Web.HttpUtility.JavaScriptStringEncode(message.Replace("\r\n", ""));
            return "<script>window.alert(\"" + message + "\");parent.location.href = '" + urlPage + "';</script>";
        }
        public static string GetRedirectScript(string urlPage)
@@ -40,12 +40,12 @@ namespace PELVETRO.Common
        }
        public static string GetConfirmAttribute(string message)
        {
-           message = message.Replace("\r\n", "");
+           message = System.Web.HttpUtility.JavaScriptStringEncode(message.Replace("\r\n", ""));
            return "return confirm('" + message + "');";
        }
        public static string GetConfirmScript(string message)
        {
-           message = message.Replace("\r\n", "");
+           message = System.Web.HttpUtility.JavaScriptStringEncode(message.Replace("\r\n", ""));
            return "<script>confirm('" + message + "');</script>";
        }
 
@@ -62,7 +62,7 @@ namespace PELVETRO.Common
 
        public static string GetLogonWindowScript(string message, string url)
        {
-           message = message.Replace("\r\n", "");
+           message = System.Web.HttpUtility.JavaScriptStringEncode(message.Replace("\r\n", ""));
            StringBuilder strScript = new StringBuilder();
            strScript.Append("<script language=javascript>");
 

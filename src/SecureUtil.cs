@@ -11,6 +11,8 @@ namespace PELVETRO.Common
         #region Private Enums/Constants
 
         private const Int32 saltLength = 4;
+        //服务器会执行的文件类型, 不保存到站点目录下
+        private static readonly string[] scriptFormats = { ".aspx", ".ashx", ".asmx", ".asp", ".svc", ".rem", ".soap", ".cshtml", ".vbhtml" };
 
         #endregion
 
@@ -107,6 +109,11 @@ namespace PELVETRO.Common
             return dbRep;
         }
 
+        private static bool IsScriptFormat(string format)
+        {
+            return Array.IndexOf(scriptFormats, format.Trim().ToLower()) >= 0;
+        }
+
         #endregion
 
 
@@ -115,7 +122,7 @@ namespace PELVETRO.Common
         /// </summary>
         /// <param name="file">文件控件</param>
         /// <param name="baseDIR">文件上传的物理路径(如 "upload/")</param>
-        /// <returns>文件名</returns>
+        /// <returns>文件名, 服务器会执行的文件类型不保存, 返回空串</returns>
         public static string UploadFile(FileUpload file, string baseDIR)
         {
             //如果没有选择文件，则填写默认的文件名
@@ -125,7 +132,11 @@ namespace PELVETRO.Common
             {
                 string allname = file.PostedFile.FileName;
                 int pos = allname.LastIndexOf(".");
+                if (pos < 0)
+                    pos = allname.Length;
                 string format = allname.Substring(pos, allname.Length - pos);
+                if (IsScriptFormat(format))
+                    return "";
 
                 System.DateTime cnow = System.DateTime.Now;
                 fileName = cnow.DayOfYear.ToString() + cnow.ToBinary().ToString()+file.PostedFile.ContentLength.ToString()+ format;
@@ -142,7 +153,7 @@ namespace PELVETRO.Common
         /// </summary>
         /// <param name="file">文件域名</param>
         /// <param name="baseDIR">上传文件的相对路径</param>
-        /// <param name="fileformat">文件类型，传递一个字符串数组，若为空则没有类型限制</param>
+        /// <param name="fileformat">文件类型，传递一个字符串数组，若为空则只拒绝服务器会执行的类型</param>
         /// <param name="defaultimg">默认上传文件名</param>
         /// <returns>返回数组对象 string[5] param 0:文件名(不加后缀) 1:文件随机数名称(已加后缀) 2:文件路径(即baseDIR+fileName) 3:文件大小 文件后缀</returns>
         public static string[] UploadFile(FileUpload file, string baseDIR,string[] fileformat,string defaultimg)
@@ -165,12 +176,14 @@ namespace PELVETRO.Common
                 fsize = (file.PostedFile.ContentLength / fm).ToString();
                 realName = file.PostedFile.FileName;
                 int pos = realName.LastIndexOf(".");
+                if (pos < 0)
+                    pos = realName.Length;
                 fmt = realName.Substring(pos);
                 int poss = realName.LastIndexOf("\\");
                 realName = realName.Substring(poss + 1, pos - poss - 1);
                 bool fflag = false;
                 if (fileformat.Length == 0)
-                    fflag = true;
+                    fflag = !IsScriptFormat(fmt);
                 for (int i = 0; i < fileformat.Length; i++)
                 {
                     if (fmt.Trim().ToUpper().Equals(fileformat[i].Trim().ToUpper()))

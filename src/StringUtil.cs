@@ -21,7 +21,7 @@ namespace PELVETRO.Common
 		//date:2005/1/4
 		public static bool IsNumeric(string str)
 		{
-			if(str==string.Empty)
+			if(string.IsNullOrEmpty(str))
 			{
 				return false;
 			}
@@ -51,6 +51,9 @@ namespace PELVETRO.Common
 				else
 					tempLen += 1;
 				
+				if(tempLen > len)
+					break;
+
 				try
 				{
 					tempString += inputString.Substring(i,1);	
@@ -60,9 +63,6 @@ namespace PELVETRO.Common
 				{
 					break;
 				}
-  
-				if(tempLen > len)
-					break;
 			}
 
 			byte[] mybyte = System.Text.Encoding.Default.GetBytes(inputString);

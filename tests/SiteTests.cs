@@ -207,6 +207,9 @@ namespace PELVETRO.Common.Tests
             File.Delete(saved);
 
             Assert.Contains("<span id=\"lblUpload\">||||</span>", Body(Click("btnUpload", "notes.txt", new byte[10])));
+            // 两参数的形式不保存服务器会执行的文件
+            Assert.Contains("<span id=\"lblUpload\"></span>", Body(Click("btnUploadAny", "page.aspx", new byte[10])));
+            Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(saved), "*.aspx"));
         }
     }
 }

@@ -33,6 +33,10 @@ namespace PELVETRO.Common.Tests
             Assert.Equal("<script>window.alert(\"ok\");parent.location.href = 'a.aspx';</script>", ScriptUtil.GetAlertRedirectParentScript("ok", "a.aspx"));
             Assert.Equal("<script>main.location.href = 'a.aspx'</script>", ScriptUtil.GetRedirectScriptInFrame("a.aspx", "main"));
             Assert.Equal("return confirm('sure?');", ScriptUtil.GetConfirmAttribute("sure?\r\n"));
+            // 引号和单独的换行要转义, 否则脚本无法解析
+            Assert.Equal("<script>window.alert(\"say \\\"hi\\\"\\nnow\");</script>", ScriptUtil.GetAlertScript("say \"hi\"\nnow"));
+            Assert.Equal("return confirm('Tom\\u0027s row?');", ScriptUtil.GetConfirmAttribute("Tom's row?"));
+            Assert.Equal("<script>confirm('it\\u0027s\\nok');</script>", ScriptUtil.GetConfirmScript("it's\nok"));
             Assert.Contains("showModalDialog('w.aspx'", ScriptUtil.GetModalWindowScript("w.aspx"));
             Assert.Contains("dialogWidth:700px; dialogHeight:600px", ScriptUtil.GetModalWindowScript("w.aspx"));
             Assert.Contains("newwindow.location='home.aspx';", ScriptUtil.GetFullWindowScript("home.aspx"));
@@ -45,6 +49,7 @@ namespace PELVETRO.Common.Tests
             string script = ScriptUtil.GetLogonWindowScript("bye", "index.aspx");
             Assert.Contains("window.alert(\"bye\");", script);
             Assert.Contains("newwindow.location='index.aspx';", script);
+            Assert.Contains("window.alert(\"say \\\"bye\\\"\");", ScriptUtil.GetLogonWindowScript("say \"bye\"", "index.aspx"));
         }
         #endregion
 
@@ -70,7 +75,7 @@ namespace PELVETRO.Common.Tests
         [Fact]
         public void CutAndLimitShortenStrings()
         {
-            Assert.Equal("abcd…", StringUtil.CutString("abcdef", 3));
+            Assert.Equal("abc…", StringUtil.CutString("abcdef", 3));
             Assert.Equal("ab", StringUtil.CutString("ab", 5));
             Assert.Equal("abc", StringUtil.Limit("abcdef", 3));
             Assert.Equal("ab", StringUtil.Limit("ab", 5));

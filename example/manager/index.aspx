@@ -23,6 +23,11 @@
             new string[] { ".gif", ".jpg", ".png" }, ConstData.DEFAULT_IMAGE);
         lblUpload.Text = Server.HtmlEncode(string.Join("|", result));
     }
+
+    void btnUploadAny_Click(object sender, EventArgs e)
+    {
+        lblUpload.Text = Server.HtmlEncode(SecureUtil.UploadFile(fuPhoto, ConstData.DEFAULT_USER_PHOTO_DIR));
+    }
 </script>
 <html>
 <head runat="server"><title>首页</title></head>
@@ -35,6 +40,7 @@
        <asp:Button ID="btnLogout" runat="server" Text="退出" OnClick="btnLogout_Click" /></p>
     <p><asp:FileUpload ID="fuPhoto" runat="server" />
        <asp:Button ID="btnUpload" runat="server" Text="上传" OnClick="btnUpload_Click" />
+       <asp:Button ID="btnUploadAny" runat="server" Text="上传任意文件" OnClick="btnUploadAny_Click" />
        <asp:Label ID="lblUpload" runat="server" /></p>
 </form>
 </body>
