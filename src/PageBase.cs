@@ -24,8 +24,7 @@ namespace PELVETRO.Common
         {
             get
             {
-                string s = Request.ApplicationPath;
-                return s.TrimEnd('/');
+                return Request.ApplicationPath.TrimEnd('/');
             }
         }
         #region private member
@@ -241,7 +240,7 @@ namespace PELVETRO.Common
             {
                 nRight = int.Parse(objRight.ToString());
             }
-            return ((right == (ConstData.RIGHT)((int)right & (int)nRight))) ? true : false;
+            return right == (ConstData.RIGHT)((int)right & nRight);
         }
 
         private int GetCurrentPageRight()
@@ -276,8 +275,7 @@ namespace PELVETRO.Common
 
         private string GetCurrentPageURL()
         {
-            string strCurPage = HttpUtility.UrlDecode(Request.Url.LocalPath);
-            return (strCurPage.ToLower());
+            return HttpUtility.UrlDecode(Request.Url.LocalPath).ToLower();
         }
 
         private string GetCurrentPageAbsoluteURL()

@@ -31,8 +31,7 @@ namespace PELVETRO.Common
         {
             get 
             {
-                string applicationPath = Request.ApplicationPath;
-                return applicationPath.TrimEnd('/');
+                return Request.ApplicationPath.TrimEnd('/');
             }
         }
 
@@ -215,7 +214,7 @@ namespace PELVETRO.Common
 
             }
 
-            return (((int)right == (pRight & (int)right)));
+            return (int)right == (pRight & (int)right);
 
         }
 
@@ -258,8 +257,7 @@ namespace PELVETRO.Common
         private string GetCurrentPageURL()
         {
 
-            string url = System.Web.HttpUtility.UrlDecode(Request.Url.LocalPath);
-            return url.ToLower();
+            return System.Web.HttpUtility.UrlDecode(Request.Url.LocalPath).ToLower();
         }
 
         private string GetCurrentPageAbsoluteURL()
@@ -271,7 +269,7 @@ namespace PELVETRO.Common
                 url = url.Substring(0, url.Length - 8);
             }
 
-            return url.TrimEnd(new Char[] { '?' });
+            return url.TrimEnd('?');
         }
 
         public void ProcessCurrentPageURL()
@@ -284,11 +282,11 @@ namespace PELVETRO.Common
         {
             if (p_strURL.LastIndexOf('?') >= 0)
             {
-                return p_strURL += "&history";
+                return p_strURL + "&history";
             }
             else
             {
-                return p_strURL += "?&history";
+                return p_strURL + "?&history";
             }
         }
 
