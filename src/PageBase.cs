@@ -38,7 +38,7 @@ namespace PELVETRO.Common
         private string m_strHistoryPageAbsoluteURL = "";
         private int m_nQueryID = INVALID_INT;
         #endregion
-        #region InsalizePageBase
+        #region InitializePageBase
         protected override void OnPreInit(EventArgs e)
         {
             base.OnPreInit(e);
@@ -247,7 +247,7 @@ namespace PELVETRO.Common
         {
             if ((null == UserModuleRight) || (null == UserModuleRight.Tables[0]) || (UserModuleRight.Tables[0].Rows.Count < 1))
             {
-                return 0;
+                return (int)ConstData.RIGHT.NO_RIGHT;
             }
 
             foreach (DataRow drow in UserModuleRight.Tables[0].Rows)
@@ -258,7 +258,7 @@ namespace PELVETRO.Common
                     return int.Parse(drow["RIGHT"].ToString());
                 }
             }
-            return 0;
+            return (int)ConstData.RIGHT.NO_RIGHT;
         }
 
 

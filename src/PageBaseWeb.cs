@@ -200,21 +200,21 @@ namespace PELVETRO.Common
         {
 
             object oRight = this.ViewState["CurrentPageRight"];
-            int pRight = 0;
+            int nRight = 0;
             //null
             if (oRight == null)
             {
                 //get the right from db
-                pRight = GetCurrentPageRight();
-                this.ViewState["CurrentPageRight"] = pRight;
+                nRight = GetCurrentPageRight();
+                this.ViewState["CurrentPageRight"] = nRight;
             }
             else
             {
-                pRight = int.Parse(oRight.ToString());
+                nRight = int.Parse(oRight.ToString());
 
             }
 
-            return (int)right == (pRight & (int)right);
+            return (int)right == (nRight & (int)right);
 
         }
 
@@ -239,7 +239,7 @@ namespace PELVETRO.Common
                         return int.Parse(row["RIGHT"].ToString());
                     }
                 }
-                return 0;
+                return (int)ConstData.RIGHT.NO_RIGHT;
 
             }
 
