@@ -11,13 +11,11 @@ namespace PELVETRO.Common
 
         public static DataView GetDataView(DataTable p_DataTable, string p_strFilter)
         {
-            DataView dataView = new DataView(p_DataTable, p_strFilter, "", DataViewRowState.CurrentRows);
-            return dataView;
+            return new DataView(p_DataTable, p_strFilter, "", DataViewRowState.CurrentRows);
         }
         public static DataView GetDataView(DataTable p_DataTable, string p_strFilter, string p_strSort)
         {
-            DataView dataView = new DataView(p_DataTable, p_strFilter, p_strSort, DataViewRowState.CurrentRows);
-            return dataView;
+            return new DataView(p_DataTable, p_strFilter, p_strSort, DataViewRowState.CurrentRows);
         }
 
         //使用指定的筛选条件过滤table数据源 2005-1-21

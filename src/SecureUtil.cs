@@ -172,8 +172,7 @@ namespace PELVETRO.Common
                 * 获取文件格式
                 * 进行文件格式检测
                 */
-                int fm = 1024;
-                fsize = (file.PostedFile.ContentLength / fm).ToString();
+                fsize = (file.PostedFile.ContentLength / 1024).ToString();
                 realName = file.PostedFile.FileName;
                 int pos = realName.LastIndexOf(".");
                 if (pos < 0)
